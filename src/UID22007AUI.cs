@@ -75,6 +75,7 @@ namespace Ixlelin.UserPanel
 			objUID22007ABB.ZZLiveBlock = ZZLiveBlock;
 			objUID22007ABB.ZZLOGON_ID = ZZLOGON_ID;
 			objUID22007ABB.Trans = Trans;
+			objUID22007ABB.UID_CODE = UID_CODE;
 			objUID22007ABB.Process();
 			objWebCells.WXFLite = objUID22007ABB.WXFLite;
 			objWebCells.LOGON_LANG = LOGON_LANG;
@@ -181,6 +182,7 @@ namespace Ixlelin.UserPanel
 			objUID22007ABB.ZZLiveBlock = ZZLiveBlock;
 			objUID22007ABB.ZZLOGON_ID = ZZLOGON_ID;
 			objUID22007ABB.Trans = Trans;
+			objUID22007ABB.UID_CODE = UID_CODE;
 			objUID22007ABB.Process();
 			objWebCells.WXFLite = objUID22007ABB.WXFLite;
 			objWebCells.LOGON_LANG = LOGON_LANG;
