@@ -220,7 +220,7 @@ namespace Ixlelin.UserPanel
 				objContextCustom["BTN_ATVT_CODE"] = "javascript";
 				objContextCustom["STAGEU_STATUS"] = "";
 				objContextCustom["STATUS_CODE"] = "";
-				objContextCustom["XEVENT_CODE"] = "window.open('../UPl/PrintableDocument.ashx?Txt_LOGON_CACHE=" + objXCache.LOGON_CACHE + "&Txt_UID_CODE=" + UID_CODE + "&l=" + HttpUtility.JavaScriptStringEncode(HttpUtility.UrlEncode(LOGON_LANG)) + "&d=NIX&lnk_DefaultPrintableDocument=xls');";
+				objContextCustom["XEVENT_CODE"] = "window.open('../UPl/PrintableDocument.ashx?Txt_LOGON_CACHE=" + objXCache.LOGON_CACHE + "&Txt_UID_CODE=" + UID_CODE + "&l=" + HttpUtility.JavaScriptStringEncode(HttpUtility.UrlEncode(LOGON_LANG)) + "&d=" + DbName + "&lnk_DefaultPrintableDocument=xls');";
 				objContextCustom["MESSAGE_ID"] = "";
 				objContextCustom["STAGE_CODE"] = "";
 				objContextCustom["BTN_HK_CODE"] = "";

@@ -22,6 +22,7 @@ namespace Ixlelin.UserPanel.Tests
         {
             Directory.CreateDirectory(Data);
             AppDomain.CurrentDomain.SetData(".appPath", Root + "site/");
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
             AppDomain.CurrentDomain.SetData("DataDirectory", Data);
             Sql(File.ReadAllText(Root + "db/schema.sql") + File.ReadAllText(Root + "db/seed.sql"));
         }
@@ -70,6 +71,8 @@ namespace Ixlelin.UserPanel.Tests
             }
 
             public override string GetRemoteAddress() => _Address;
+
+            public override string MapPath(string path) => Root + "site" + path;
 
             public override string GetKnownRequestHeader(int index) => index == HeaderUserAgent ? _Agent : base.GetKnownRequestHeader(index);
         }

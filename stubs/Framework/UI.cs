@@ -445,7 +445,7 @@ namespace Ixlelin.Framework.UI
             {
                 context.Response.AddHeader("Content-Disposition", "attachment; filename=" + ZZGeneral.XRequest("Txt_UID_CODE") + ".xls");
             }
-            context.Response.WriteFile(file);
+            context.Response.BinaryWrite(File.ReadAllBytes(file));
         }
     }
 }
