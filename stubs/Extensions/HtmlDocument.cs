@@ -15,8 +15,9 @@ public class HtmlDocument : Ixlelin.Framework.PrintableDocument
         Directory.CreateDirectory(Path.Combine(APP_PATH, "Temp"));
         FileUrl = Path.Combine(APP_PATH, "Temp", UID_CODE + "_" + Guid.NewGuid().ToString("N") + ".html");
         DataSet data = WXFLite.Data;
-        StringBuilder html = new StringBuilder("<html><head><meta charset=utf-8><title>" + Encode(WXFLite.Variables("Variables.ZZUID_TITLE")) + "</title></head><body>");
-        html.Append("<h2>" + Encode(WXFLite.Variables("Variables.ZZUID_TITLE")) + "</h2><p>" + Encode(WXFLite.Variables("Variables.ZZPRINT_DATE")) + " " + Encode(WXFLite.Variables("Variables.ZZDATE_TIME")) + "</p>");
+        string title = Encode(WXFLite.Variables("Variables.ZZUID_TITLE"));
+        StringBuilder html = new StringBuilder("<html><head><meta charset=utf-8><title>" + title + "</title></head><body>");
+        html.Append("<h2>" + title + "</h2><p>" + Encode(WXFLite.Variables("Variables.ZZPRINT_DATE")) + " " + Encode(WXFLite.Variables("Variables.ZZDATE_TIME")) + "</p>");
         foreach (DataRow variable in data.Tables["Variables"].Select("Name LIKE 'XWhere.*' AND Value <> ''"))
         {
             html.Append("<p>" + Encode(variable["Name"].ToString().Substring(7)) + " " + Encode(variable["Value"]) + "</p>");

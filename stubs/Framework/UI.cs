@@ -440,10 +440,14 @@ namespace Ixlelin.Framework.UI
                 context.Response.StatusCode = 404;
                 return;
             }
-            context.Response.ContentType = key == "xls" ? "application/vnd.ms-excel" : MimeMapping.GetMimeMapping(file);
             if (key == "xls")
             {
+                context.Response.ContentType = "application/vnd.ms-excel";
                 context.Response.AddHeader("Content-Disposition", "attachment; filename=" + ZZGeneral.XRequest("Txt_UID_CODE") + ".xls");
+            }
+            else
+            {
+                context.Response.ContentType = MimeMapping.GetMimeMapping(file);
             }
             context.Response.BinaryWrite(File.ReadAllBytes(file));
         }
