@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.UI;
 using System.Text;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Reflection;
 
 using Dot.StreamObject;
@@ -25,7 +26,7 @@ namespace Ixlelin.UserPanel
 		/// "MAIN_COLUMN_PPODTLM_PPO_NO" for DbName "MAIN". Entries are never removed, so later
 		/// changes to ZUCOLUTM are not seen here until the domain restarts.
 		/// </summary>
-		private static Dictionary<string , VContexts > oData = new Dictionary<string , VContexts >(); 
+		private static ConcurrentDictionary<string , VContexts > oData = new ConcurrentDictionary<string , VContexts >(); 
 		private Ixlelin.Framework.UI.XForm oXForm; 
 		 private Ixlelin.Framework.UI.XStatus objXStatus = new Ixlelin.Framework.UI.XStatus();
 		private Ixlelin.Framework.UI.WebPanels objWebPanels;
@@ -618,6 +619,7 @@ namespace Ixlelin.UserPanel
 							}
 							objRows.MoveNext();
 						}
+						objRows.Close();
 						// AuthObject is a different call from AddObject; the screen code caption
 						// is registered through it.
 						objPPODTLM_XUID_CODE.Name = "Txt_PPODTLM_XUID_CODE";
