@@ -97,9 +97,8 @@ namespace Ixlelin.UserPanel
 
             foreach (Dot.StreamObject.AttributeMapping objAttributeMapping in this.objZZQLite.AttributeMappings)
             {
-                Dot.StreamObject.AttributeMapping objExam = objAttributeMapping;
-                objExam.Caption = _Captions.Caption(this.UID_CODE, objExam.Caption);
-                _WXFLite.XDeclare(objExam);
+                objAttributeMapping.Caption = _Captions.Caption(this.UID_CODE, objAttributeMapping.Caption);
+                _WXFLite.XDeclare(objAttributeMapping);
             }
 
             _WXFLite.XDeclareFinal();
