@@ -332,9 +332,9 @@ namespace Ixlelin.UserPanel
 			// form built. Otherwise just a message box is shown.
 			if (!ZZLOGON_ID.Equals(""))
 			{
-				if (( objXLive.CheckValidRequest(ZZLiveBlock)))
+				if (objXLive.CheckValidRequest(ZZLiveBlock))
 				{
-					if (( _DocsPermission.AccessRight(UID_CODE, ZZLOGON_ID, "ACCESS")))
+					if (_DocsPermission.AccessRight(UID_CODE, ZZLOGON_ID, "ACCESS"))
 					{
 						oZZCaptions.LoadCaption();
 						Ixlelin.Framework.UI.dbToolbar oToolBar = new Ixlelin.Framework.UI.dbToolbar();
