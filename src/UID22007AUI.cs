@@ -99,20 +99,13 @@ namespace Ixlelin.UserPanel
 			objWebCells.LOGON_CACHE = objXCache.LOGON_CACHE;
 			string XFILE_NAME = APP_PATH + @"cfg\PrintableDocument.xml";
 			// The .xml file is preferred; the .config file is tried only when it is absent.
-			if (File.Exists(XFILE_NAME))
-			{
-			}
-			else
+			if (!File.Exists(XFILE_NAME))
 			{
 				XFILE_NAME = APP_PATH + @"cfg\PrintableDocument.config";
 			}
 			if (File.Exists(XFILE_NAME))
 			{
-				StringBuilder stream = new StringBuilder();
-				if (File.Exists(XFILE_NAME))
-				{
-					stream = Ixlelin.Framework.Util.ZZGeneral.ReadStream(XFILE_NAME);
-				}
+				StringBuilder stream = Ixlelin.Framework.Util.ZZGeneral.ReadStream(XFILE_NAME);
 				VContexts xml = new VContexts(stream.ToString());
 				string className = xml.getValue("DefaultPrintableDocument");
 				string CLASS_Path = "";
